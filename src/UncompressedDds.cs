@@ -73,7 +73,7 @@ namespace Pfim
             else
             {
                 // Any bit count other than 24 is reported as 32-bit ARGB.
-                pixelFormat = Header.PixelFormat.VersionTen.RgbBitCount == 24 ?
+                pixelFormat = Header.CalculatedBitsPerPixel == 24 ?
                     PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
             }
 

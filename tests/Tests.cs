@@ -38,6 +38,9 @@ public class DdsTests
     }
 
     [Fact]
-    public void ImageInfoRejectsWidthAboveIntMax() =>
-        Assert.Throws<OverflowException>(() => Load(0, 0x80000000, 1, 0, 8, 0, []).ImageInfo());
+    public void ImageInfoRejectsWidthAboveIntMax()
+    {
+        var dds = Load(0, 0x80000000, 1, 0, 8, 0, []);
+        Assert.Throws<OverflowException>(() => dds.ImageInfo());
+    }
 }
